@@ -1009,8 +1009,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                         settingValue[2] = setting;
                         measValue[2] = meas;
                     }
-
-                    if (meas <= measValue[1] || settingValue[1] == settingValue[0] || settingValue[1] == settingValue[2])
+                    else if (meas <= measValue[1] || settingValue[1] == settingValue[0] || settingValue[1] == settingValue[2])
                     {
                         settingValue[1] = setting;
                         measValue[1] = meas;

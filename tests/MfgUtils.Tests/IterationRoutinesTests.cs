@@ -126,6 +126,8 @@ namespace MfgUtils.Tests
 
             Assert.Equal(0, errorFlag);
             Assert.InRange(iteration.SettingValue, 12.29, 12.39);
+            // parabolic steps, not golden ones alone, reach a parabola's vertex in a few iterations
+            Assert.InRange(numIterations, 1, 6);
             double setting = iteration.SettingValue;
             Assert.Equal(20.0 - (setting - 12.34) * (setting - 12.34), iteration.MeasValue, 9);
         }
