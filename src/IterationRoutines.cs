@@ -839,11 +839,11 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
 
             if (findMaximum)
             {
-                findMinMaxUpdateProgress((double)numIterations, -meas, tolStep, setting, boundLower, boundUpper);
+                findMinMaxUpdateProgress(numIterations, -meas, tolStep, setting, boundLower, boundUpper);
             }
             else
             {
-                findMinMaxUpdateProgress((double)numIterations, meas, tolStep, setting, boundLower, boundUpper);
+                findMinMaxUpdateProgress(numIterations, meas, tolStep, setting, boundLower, boundUpper);
             }
 
             // Runs until the best setting is within about 2·tolStep of the bounds midpoint,
@@ -1019,11 +1019,11 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
 
                 if (findMaximum)
                 {
-                    findMinMaxUpdateProgress((double)numIterations, -meas, tolStep, setting, boundLower, boundUpper);
+                    findMinMaxUpdateProgress(numIterations, -meas, tolStep, setting, boundLower, boundUpper);
                 }
                 else
                 {
-                    findMinMaxUpdateProgress((double)numIterations, meas, tolStep, setting, boundLower, boundUpper);
+                    findMinMaxUpdateProgress(numIterations, meas, tolStep, setting, boundLower, boundUpper);
                 }
 
             }
