@@ -769,7 +769,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             double tolStep = 0.0;
             double setNew = 0.0;
             double setOld = 0.0;
-            double sign = 0.0;
+            double goldenRatio = 0.0;
             double num = 0.0;
             double qdis = 0.0;
             double denom = 0.0;
@@ -828,7 +828,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             tolStep = resolution + tol / 3.0;
 
             // define golden ratio
-            sign = (3.0 - Math.Sqrt(5.0)) / 2.0;
+            goldenRatio = (3.0 - Math.Sqrt(5.0)) / 2.0;
 
             text = string.Format("{0}{1}\n", "Iteration Name: ", iterationName);
             LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.DebugHighVerbosity, text);
@@ -869,7 +869,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                         setOld = boundUpper - settingValue[0];
                     }
 
-                    setNew = MiscUtils.applyResolution(sign * setOld, resolution);
+                    setNew = MiscUtils.applyResolution(goldenRatio * setOld, resolution);
 
                     doGolden = true;
                 }
@@ -913,7 +913,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                             setOld = boundUpper - settingValue[0];
                         }
 
-                        setNew = MiscUtils.applyResolution(sign * setOld, resolution);
+                        setNew = MiscUtils.applyResolution(goldenRatio * setOld, resolution);
 
                         doGolden = true;
                     }
