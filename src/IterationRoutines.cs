@@ -755,7 +755,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             double upper = 0.0;
             double boundLower = 0.0;
             double boundUpper = 0.0;
-            double maxVal = 0.0;
+            double midpoint = 0.0;
             double resolution = 1.0;
             double tol = 0.0;
 
@@ -811,7 +811,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             boundLower = lower;
             boundUpper = upper;
 
-            maxVal = (boundLower + boundUpper) / 2.0;
+            midpoint = (boundLower + boundUpper) / 2.0;
 
             // Resolutions above 1 shrink to their square root, and those below 1 are squared. For
             // example, 4 becomes 2 and 0.1 becomes 0.01.
@@ -849,7 +849,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             // Runs until the best setting is within about 2·tolStep of the bounds midpoint,
             // measured against half the bound width. numIterations++ runs only when the first test
             // holds, so a count above maxIteration afterwards marks a stop on the limit.
-            while (Math.Abs(settingValue[0] - maxVal) > 2 * tolStep - (boundUpper - boundLower) / 2 && numIterations++ < maxIteration)
+            while (Math.Abs(settingValue[0] - midpoint) > 2 * tolStep - (boundUpper - boundLower) / 2 && numIterations++ < maxIteration)
             {
                 doGolden = false;
 
@@ -860,7 +860,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                     LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.DebugHighVerbosity, "Proceeding with a golden iteration step.");
 
                     // convert from relative to absolute dimensions (horizontal)
-                    if (settingValue[0] >= maxVal)
+                    if (settingValue[0] >= midpoint)
                     {
                         setOld = boundLower - settingValue[0];
                     }
@@ -904,7 +904,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                         // out of boundaries, so use a golden section step
 
                         // convert from relative to absolute dimensions (horizontal)
-                        if (settingValue[0] >= maxVal)
+                        if (settingValue[0] >= midpoint)
                         {
                             setOld = boundLower - settingValue[0];
                         }
@@ -927,13 +927,13 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                     // step toward the midpoint.
                     if (setting - boundLower < 2 * tolStep || boundUpper - setting < 2 * tolStep)
                     {
-                        if (maxVal - settingValue[0] > 0)
+                        if (midpoint - settingValue[0] > 0)
                         {
                             setNew = MiscUtils.applyResolution(Math.Abs(tolStep), resolution);
                         }
                         else
                         {
-                            // handle case where setting == maxVal
+                            // handle case where setting == midpoint
                             setNew = MiscUtils.applyResolution(-Math.Abs(tolStep), resolution);
                         }
                     }
@@ -1015,7 +1015,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                         measValue[1] = meas;
                     }
                 }
-                maxVal = (boundLower + boundUpper) / 2.0;
+                midpoint = (boundLower + boundUpper) / 2.0;
 
                 if (findMaximum)
                 {
