@@ -767,8 +767,8 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             double meas = 0.0;
             double setting = 0.0;
             double tolStep = 0.0;
-            double setNew = 0.0;
-            double setOld = 0.0;
+            double stepNew = 0.0;
+            double stepOld = 0.0;
             double goldenRatio = 0.0;
             double num = 0.0;
             double qdis = 0.0;
@@ -853,23 +853,23 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             {
                 doGolden = false;
 
-                // setOld holds the step before last. A very short one means parabolic fitting has
+                // stepOld holds the step before last. A very short one means parabolic fitting has
                 // stalled, so a golden step into the larger side of the bracket is used.
-                if (Math.Abs(setOld) <= tolStep)
+                if (Math.Abs(stepOld) <= tolStep)
                 {
                     LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.DebugHighVerbosity, "Proceeding with a golden iteration step.");
 
                     // convert from relative to absolute dimensions (horizontal)
                     if (settingValue[0] >= midpoint)
                     {
-                        setOld = boundLower - settingValue[0];
+                        stepOld = boundLower - settingValue[0];
                     }
                     else
                     {
-                        setOld = boundUpper - settingValue[0];
+                        stepOld = boundUpper - settingValue[0];
                     }
 
-                    setNew = MiscUtils.applyResolution(goldenRatio * setOld, resolution);
+                    stepNew = MiscUtils.applyResolution(goldenRatio * stepOld, resolution);
 
                     doGolden = true;
                 }
@@ -885,8 +885,8 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                     num = qdis * (settingValue[0] - settingValue[1]) - denom * (settingValue[0] - settingValue[2]);
                     qdis = 2.0 * (qdis - denom);
 
-                    denom = setOld;
-                    setOld = setNew;
+                    denom = stepOld;
+                    stepOld = stepNew;
 
                     if (qdis > 0)
                     {
@@ -906,22 +906,22 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                         // convert from relative to absolute dimensions (horizontal)
                         if (settingValue[0] >= midpoint)
                         {
-                            setOld = boundLower - settingValue[0];
+                            stepOld = boundLower - settingValue[0];
                         }
                         else
                         {
-                            setOld = boundUpper - settingValue[0];
+                            stepOld = boundUpper - settingValue[0];
                         }
 
-                        setNew = MiscUtils.applyResolution(goldenRatio * setOld, resolution);
+                        stepNew = MiscUtils.applyResolution(goldenRatio * stepOld, resolution);
 
                         doGolden = true;
                     }
                 }
                 if (doGolden == false)
                 {
-                    setNew = MiscUtils.applyResolution(num / qdis, resolution);
-                    setting = settingValue[0] + setNew;
+                    stepNew = MiscUtils.applyResolution(num / qdis, resolution);
+                    setting = settingValue[0] + stepNew;
 
                     // A parabolic point within 2·tolStep of either bound is replaced by a minimal
                     // step toward the midpoint.
@@ -929,25 +929,25 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
                     {
                         if (midpoint - settingValue[0] > 0)
                         {
-                            setNew = MiscUtils.applyResolution(Math.Abs(tolStep), resolution);
+                            stepNew = MiscUtils.applyResolution(Math.Abs(tolStep), resolution);
                         }
                         else
                         {
                             // handle case where setting == midpoint
-                            setNew = MiscUtils.applyResolution(-Math.Abs(tolStep), resolution);
+                            stepNew = MiscUtils.applyResolution(-Math.Abs(tolStep), resolution);
                         }
                     }
                 }
 
                 // adjust next steps to be near spacing
 
-                if (Math.Abs(setNew) >= tolStep)
+                if (Math.Abs(stepNew) >= tolStep)
                 {
-                    setting = settingValue[0] + setNew;
+                    setting = settingValue[0] + stepNew;
                 }
                 else
                 {
-                    if (setNew > 0.0)
+                    if (stepNew > 0.0)
                     {
                         setting = settingValue[0] + MiscUtils.applyResolution(Math.Abs(tolStep), resolution);
                     }
