@@ -705,7 +705,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             text = string.Format("{0,-20}{1,14:g12}", "slope: ", iterationObj.Slope);
             LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.DebugHighVerbosity, text);
 
-            text = string.Format("\n");
+            text = "\n";
             LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.DebugHighVerbosity, text);
 
             return status;
@@ -1033,7 +1033,7 @@ namespace Agilent.Dalvinor.MfgTools.MfgUtils
             if (numIterations > maxIteration)
             {
                 errorFlag = 1;
-                text = string.Format("{0}", "Maximum number of iterations exceeded.");
+                text = "Maximum number of iterations exceeded.";
                 LoggingUtils.logErrorMessage(FuncName, text);
                 LoggingUtils.WriteTextBasedOnVerbosity(LogVerbosityEnum.Info, "Aborting Iteration");
                 text = string.Format("{0}{1}", "Iteration Name: ", iterationName);
